@@ -201,17 +201,6 @@ public class MacroAiScript : MonoBehaviour
 
     void GFX()
     {
-        // Smoke is turned off above 5 but turned back on by the branch above 1, so it ends up
-        // enabled at any speed over 1.
-        if (rb.velocity.magnitude > 5.0f) // don't show smoke vfx at higher speed
-        {
-            foreach (ParticleSystem ps in smokePS)
-            {
-                var newPS = ps.emission;
-                newPS.enabled = false;
-            }
-        }
-
         if (rb.velocity.magnitude > 0.9f)
         {
             foreach (TrailRenderer t in engineTrails)
@@ -260,6 +249,14 @@ public class MacroAiScript : MonoBehaviour
             foreach (TrailRenderer t in engineTrails)
             {
                 t.time = Mathf.Lerp(t.time, 0f, Time.deltaTime * trailDelay);
+            }
+        }
+        if (rb.velocity.magnitude > 5.0f) // don't show smoke vfx at higher speed
+        {
+            foreach (ParticleSystem ps in smokePS)
+            {
+                var newPS = ps.emission;
+                newPS.enabled = false;
             }
         }
     }
