@@ -22,7 +22,7 @@ TMP_Text velocityText = Scene.Object("Velocity").AddComponent<TMP_Text>();
 velocityText.gameObject.AddComponent<VelocityUi>().ps = player;
 Scene.Object("Music of scene 1").AddComponent<MusicManager>();
 NextLevelScript nextLevel = Scene.Object("Next Level").AddComponent<NextLevelScript>();
-nextLevel.player = player.transform;
+nextLevel.player = playerShip;
 nextLevel.triggerObject = Scene.Prefab("Level Trigger");
 nextLevel.cdMax = 3f;
 

@@ -55,7 +55,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float deltaTime { get; internal set; } = Host.FrameTime;
+        public static float deltaTime { get; } = Host.FrameTime;
     }
 
     public enum KeyCode

@@ -206,7 +206,6 @@ namespace UnityEngine
         // the physics step, Update, the due destroys, then the input edges clear.
         public static void RunFrames(int count)
         {
-            Time.deltaTime = FrameTime;
             for (int i = 0; i < count; i++)
             {
                 foreach (MonoBehaviour b in Behaviours().Where(b => !b.awoken))
