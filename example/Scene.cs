@@ -65,7 +65,7 @@ public static class Scene
         player.shipGibs = Host.Prefab(gibs);
         player.CVC = Object("Ship Camera").AddComponent<CinemachineVirtualCamera>();
         player.gunClip = new AudioClip { name = "gun" };
-        player.engineClip = new AudioClip { name = "engine" };
+        player.engineClip = new AudioClip { name = "engine", length = 1f };
         player.explosionClip = new AudioClip { name = "explosion" };
         return player;
     }

@@ -186,10 +186,9 @@ public class MacroAiScript : MonoBehaviour
                     {
                         GameObject b = Instantiate(bullet, bulletPos.position, Quaternion.identity);
                         Rigidbody bRb = b.GetComponent<Rigidbody>();
-                        // The impulse scales with the unnormalised offset to the target, so
-                        // farther targets get faster bullets; randomFloat shifts x and y by the
-                        // same amount.
-                        bRb.AddForce(bulletSpeed * (target.position - transform.position + new Vector3(randomFloat, randomFloat, 0)), ForceMode.Impulse);
+                        // The impulse is bulletSpeed toward the target at any range; randomFloat
+                        // shifts x and y of the aim by the same amount.
+                        bRb.AddForce(bulletSpeed * (target.position - transform.position + new Vector3(randomFloat, randomFloat, 0)).normalized, ForceMode.Impulse);
                         // Enemy bullets are removed after 5 seconds whether or not they hit.
                         Destroy(b, 5.0f);
                         gunTimer = 0f;

@@ -159,8 +159,11 @@ public class PlayerShip : MonoBehaviour
                     Vector3 forceAdd = transform.up * speed * 30f;
                     rb.AddForce(forceAdd, ForceMode.Force);
                 }
-                // Plays once per physics step while thrusting, so engine clips overlap.
-                playerAs.PlayOneShot(engineClip);
+                // Started again only once the source has stopped, so engine clips don't overlap.
+                if (!playerAs.isPlaying)
+                {
+                    playerAs.PlayOneShot(engineClip);
+                }
             }
 
             // shooting code
@@ -232,9 +235,8 @@ public class PlayerShip : MonoBehaviour
 
     private void OnCollisionEnter(Collision collision) // player takes dmg if they crash at high speed
     {
-        // Speed is read after the collision resolves, so impact at or over terminalV takes 5
-        // damage only if speed stays that high.
-        if (rb.velocity.magnitude >= terminalV)
+        // The impact speed, not the speed left after the collision resolves.
+        if (collision.relativeVelocity.magnitude >= terminalV)
         {
             DamagePlayer(5);
         }        

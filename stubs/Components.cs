@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine, not the engine: the components, input and services that the game's
 // scripts call. No rendering, no sound device and no collision detection: renderers, lights and
-// particles only hold their settings, an AudioSource records the clips it is asked to play, and the
-// host reports a crash with SendMessage("OnCollisionEnter", new Collision()).
+// particles only hold their settings, an AudioSource records the clips it is asked to play and counts
+// as playing for their length, and the host reports a crash with SendMessage("OnCollisionEnter",
+// new Collision { relativeVelocity = ... }).
 using System;
 using System.Collections.Generic;
 
@@ -180,16 +181,26 @@ namespace UnityEngine
     {
         public float pitch = 1f;
         public readonly List<(AudioClip clip, float pitch)> played = new List<(AudioClip, float)>();
+        float playingUntil;
 
-        public void PlayOneShot(AudioClip clip) => played.Add((clip, pitch));
+        public bool isPlaying => Host.time < playingUntil;
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            played.Add((clip, pitch));
+            playingUntil = MathF.Max(playingUntil, Host.time + clip.length);
+        }
     }
 
     public class AudioClip : Object
     {
+        // In seconds, set by the host as the imported asset would hold it.
+        public float length { get; set; }
     }
 
     public class Collision
     {
+        public Vector3 relativeVelocity { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -24,10 +24,12 @@ public class JobTests : SceneTest
         Assert.True(player.GetComponentInChildren<TrailRenderer>().emitting);
         Assert.True(player.GetComponentInChildren<Light>().enabled);
         Assert.True(player.GetComponentInChildren<ParticleSystem>().emission.enabled);
+        Host.RunFrames(1);
+        Assert.Single(player.GetComponent<AudioSource>().played); // the engine clip is still playing
         Input.SetMouseButton(0, false);
         Host.RunFrames(1);
         Assert.False(player.GetComponentInChildren<ParticleSystem>().emission.enabled);
-        Assert.Equal(10f, player.rb.velocity.x, 3);
+        Assert.Equal(20f, player.rb.velocity.x, 3);
     }
 
     [Fact]
@@ -62,8 +64,8 @@ public class JobTests : SceneTest
     {
         PlayerShip player = Scene.Player(Scene.Cursor());
         Host.RunFrames(1);
-        player.rb.velocity = new Vector3(20f, 0f, 0f);
-        player.gameObject.SendMessage("OnCollisionEnter", new Collision());
+        player.rb.velocity = new Vector3(1f, 0f, 0f); // what the wall left of an impact at 20
+        player.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(20f, 0f, 0f) });
         Assert.Equal(15, player.currentHealth);
         Press(KeyCode.R);
         Assert.Equal(0, player.currentHealth);
@@ -125,7 +127,7 @@ public class JobTests : SceneTest
         enemy.speed = 0f;
         Host.RunFrames(60);
         GameObject bullet = Named("Enemy Bullet").Single();
-        Assert.True(bullet.GetComponent<Rigidbody>().velocity.y < 0f);
+        Assert.Equal(-100f, bullet.GetComponent<Rigidbody>().velocity.y, 3); // bulletSpeed at any range
         Host.RunFrames(200);
         Assert.True(bullet != null);
         Host.RunFrames(50);

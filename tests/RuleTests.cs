@@ -36,8 +36,7 @@ public class RuleTests : SceneTest
     {
         PlayerShip player = Scene.Player(Scene.Cursor());
         Host.RunFrames(1);
-        player.rb.velocity = new Vector3(19.9f, 0f, 0f);
-        player.gameObject.SendMessage("OnCollisionEnter", new Collision());
+        player.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(19.9f, 0f, 0f) });
         Assert.Equal(20, player.currentHealth);
         player.DamagePlayer(20);
         Assert.False(player.GetComponentInChildren<MeshRenderer>().enabled);
