@@ -221,9 +221,7 @@ public class MacroAiScript : MonoBehaviour
             foreach (Light l in thrustLights)
             {
                 l.enabled = true;
-                // Lerp uses only a small deltaTime fraction, so the intensity stays near 0.2
-                // rather than reaching tLightIntensity.
-                l.intensity = Mathf.Lerp(0.2f, tLightIntensity, Time.deltaTime * 10f);
+                l.intensity = Mathf.Lerp(l.intensity, tLightIntensity, Time.deltaTime * 10f);
             }
             foreach (ParticleSystem ps in smokePS)
             {
@@ -262,8 +260,7 @@ public class MacroAiScript : MonoBehaviour
 
     public void DamageShip(int damage)
     {
-        // Once isDead is set, further damage is ignored, but this class never sets it because
-        // DestroyShip removes the object instead.
+        // Once DestroyShip sets isDead, further damage is ignored.
         if (isDead == false)
         {
             currentHealth -= damage;
@@ -289,6 +286,7 @@ public class MacroAiScript : MonoBehaviour
 
     public void DestroyShip()
     {
+        isDead = true;
         // spawn loot
         GameObject money = Instantiate(loot, transform.position, Quaternion.identity);
         // Cleared so the loot is unparented and outlives this object.

@@ -174,7 +174,7 @@ public class PlayerShip : MonoBehaviour
                     PlayerAudio();
                     // Z is flattened to 0 so bullets stay in the play plane.
                     Vector3 newBulletPos = new Vector3(bulletPos.position.x, bulletPos.position.y, 0);
-                    GameObject b = Instantiate(bullet, newBulletPos, Quaternion.FromToRotation(transform.position, transform.up));
+                    GameObject b = Instantiate(bullet, newBulletPos, Quaternion.FromToRotation(Vector3.up, transform.up));
                     Rigidbody bRb = b.GetComponent<Rigidbody>();
                     bRb.AddForce(bulletSpeed * transform.up, ForceMode.Impulse);
                     gunTimer = 0f;
@@ -205,7 +205,7 @@ public class PlayerShip : MonoBehaviour
             foreach (Light l in thrustLights)
             {
                 l.enabled = true;
-                l.intensity = Mathf.Lerp(0.2f, tLightIntensity, Time.deltaTime * 10f);
+                l.intensity = Mathf.Lerp(l.intensity, tLightIntensity, Time.deltaTime * 10f);
             }
             foreach (ParticleSystem ps in smokePS)
             {
