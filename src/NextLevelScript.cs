@@ -37,7 +37,7 @@ public class NextLevelScript : MonoBehaviour
         // another triggerObject.
         if (cdClamped <= 0)
         {
-            Instantiate(triggerObject, player.transform.position + Vector3.up * 50.0f, Quaternion.identity);
+            Instantiate(triggerObject, player.position + Vector3.up * 50.0f, Quaternion.identity);
         }
     }
 }

@@ -101,7 +101,6 @@ public class PlayerShip : MonoBehaviour
             // Input is read in Update and used in FixedUpdate; targetDir keeps its last value
             // between frames.
             targetDir = mousePos.position - transform.position;
-            Vector3 mousePosDir = new Vector3(mousePos.position.x, mousePos.position.y, 0);
 
             if (Input.GetMouseButton(1))// 1 = right mouse button
             {
@@ -301,10 +300,9 @@ public class PlayerShip : MonoBehaviour
     private void PlayerAudio()
     {
         // randomize pitch
-        float randomPitch;
         // The pitch stays set on the shared AudioSource, so engine and explosion clips also play
         // at this pitch.
-        randomPitch = playerAs.pitch = Random.Range(1.5f, 1.8f);
+        playerAs.pitch = Random.Range(1.5f, 1.8f);
         playerAs.PlayOneShot(gunClip);
     }
 }

@@ -36,7 +36,6 @@ public class PlayerTestScript : MonoBehaviour
         {
 
             targetDir = mousePos.position - transform.position;
-            Vector3 mousePosDir = new Vector3(mousePos.position.x, mousePos.position.y, 0);
             
             if (Input.GetKeyDown(KeyCode.R))
             {
@@ -51,9 +50,6 @@ public class PlayerTestScript : MonoBehaviour
     {
         if (isDead == false)
         {
-            // Computed but not used; no roll is applied in this class.
-            float playerRoll = Mathf.Clamp(transform.InverseTransformDirection(rb.velocity).x, -1f, 1f) * 50f;
-
             transform.up = targetDir;
 
             if (Input.GetMouseButton(0))// 0 = left mouse button
