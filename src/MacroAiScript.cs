@@ -81,8 +81,8 @@ public class MacroAiScript : MonoBehaviour
         smokePS = GetComponentsInChildren<ParticleSystem>();
         foreach (ParticleSystem ps in smokePS)
         {
-            var newPS = ps.emission;
-            newPS.enabled = false;
+            var emission = ps.emission;
+            emission.enabled = false;
         }
     }
 
@@ -133,10 +133,10 @@ public class MacroAiScript : MonoBehaviour
     {
         if (isDead == false)
         {
-            float playerRoll = Mathf.Clamp(transform.InverseTransformDirection(rb.velocity).x, -1f, 1f) * 50f;
+            float shipRoll = Mathf.Clamp(transform.InverseTransformDirection(rb.velocity).x, -1f, 1f) * 50f;
             // rotation.x is a quaternion component, not an angle in degrees; velocity is the
             // SmoothDamp state and is overwritten each step.
-            float myRoll = Mathf.SmoothDampAngle(transform.rotation.x, playerRoll, ref velocity, rollDampen);
+            float myRoll = Mathf.SmoothDampAngle(transform.rotation.x, shipRoll, ref velocity, rollDampen);
             transform.Rotate(0f, myRoll, 0f);
             // Setting up overrides the roll applied just above, so the ship always faces the
             // target.
@@ -225,8 +225,8 @@ public class MacroAiScript : MonoBehaviour
             }
             foreach (ParticleSystem ps in smokePS)
             {
-                var newPS = ps.emission;
-                newPS.enabled = true;
+                var emission = ps.emission;
+                emission.enabled = true;
             }
             if (rb.velocity.magnitude > 10.0f)
             {
@@ -252,8 +252,8 @@ public class MacroAiScript : MonoBehaviour
         {
             foreach (ParticleSystem ps in smokePS)
             {
-                var newPS = ps.emission;
-                newPS.enabled = false;
+                var emission = ps.emission;
+                emission.enabled = false;
             }
         }
     }

@@ -74,8 +74,8 @@ public class PlayerShip : MonoBehaviour
         smokePS = GetComponentsInChildren<ParticleSystem>();
         foreach (ParticleSystem ps in smokePS)
         {
-            var newPS = ps.emission;
-            newPS.enabled = false;
+            var emission = ps.emission;
+            emission.enabled = false;
         }
     }
 
@@ -117,8 +117,8 @@ public class PlayerShip : MonoBehaviour
             {
                 foreach (ParticleSystem ps in smokePS)
                 {
-                    var newPS = ps.emission;
-                    newPS.enabled = false;
+                    var emission = ps.emission;
+                    emission.enabled = false;
                 }
             }
             ShipEffects();
@@ -208,8 +208,8 @@ public class PlayerShip : MonoBehaviour
             }
             foreach (ParticleSystem ps in smokePS)
             {
-                var newPS = ps.emission;
-                newPS.enabled = true;
+                var emission = ps.emission;
+                emission.enabled = true;
             }
             if (rb.velocity.magnitude > 10.0f)
             {
